@@ -1,0 +1,43 @@
+using System;
+using DG.Tweening;
+using Sirenix.OdinInspector;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+namespace LorreNex.FinalSpike
+{
+    /// <summary>
+    /// Stage manager that adds sand footsteps and makes the crowd cheer.
+    /// </summary>
+    public class LevelManager_MiamiBeachEvening : LevelManager
+    {
+        public float cheerDelay;
+
+        // Start is called before the first frame update
+        protected override void Start()
+        {
+            base.Start();
+
+            // Every SFX clip whose name contains "Sand" is added to the inspector list on top of
+            // any clips already there.
+            foreach (AudioClip a in Resources.LoadAll<AudioClip>("Audio/SFX"))
+            {
+                if (a.name.Contains("Sand"))
+                {
+                    footstepSounds.Add(a);
+                }
+            }
+        }
+
+        public override void ScoreEffects()
+        {
+            AudioManager.instance.PlaySFX("Cheer");
+
+            //Shuffle through spectators and make them cheer progressively
+            foreach (Transform obj in GameObject.Find("Spectators").transform)
+            {
+                obj.GetComponent<SpectatorScript>().StartCheer(Random.Range(0f, cheerDelay));
+            }
+        }
+    }
+}
