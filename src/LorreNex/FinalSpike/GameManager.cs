@@ -777,7 +777,7 @@ namespace LorreNex.FinalSpike
 					ballServeAlert.GetComponent<BallServeAlertScript>().StartAlert(0);
 
 					// play battle music
-					AudioManager.PlayMusic(true, true);
+					AudioManager.PlayMusic(true, true, 1.0f);
 
 					// set update 
 					stateUpdate = new StateUpdate(PlayUpdates);

@@ -2,11 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
-using Sirenix.OdinInspector;
 using DG.Tweening;
 using Rewired;
 using UnityEngine.SceneManagement;
-using XNode;
 using Random = UnityEngine.Random;
 
 namespace LorreNex.FinalSpike

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using DG.Tweening;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,0 +1,7 @@
+namespace LorreNex.FinalSpike
+{
+    public enum GameStates
+    {
+        NONE, PREGAME, PLAY, GAMEEND
+    }
+}

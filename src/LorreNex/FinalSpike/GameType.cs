@@ -1,0 +1,7 @@
+namespace LorreNex.FinalSpike
+{
+    public enum GameType
+    {
+        NONE, NULL, VS_SINGLES, PRACTICE
+    }
+}

@@ -1,0 +1,7 @@
+namespace LorreNex.FinalSpike
+{
+    public enum PlayerStates
+    {
+        NONE, IDLE, RUNNING, CROUCHING, SLIDING, JUMPING, FALLING, FASTFALLING, SPIKING, AIRSPIKING, SETTING, STUNNED, ATTACKSTUN, WINORLOSE, WIN, LOSE
+    }
+}
