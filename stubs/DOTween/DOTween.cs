@@ -150,7 +150,11 @@ namespace DG.Tweening
     {
         internal static readonly List<Tween> tweens = new List<Tween>();
 
-        static TweenManager() { PlayerLoop.tweenUpdate += Update; }
+        static TweenManager()
+        {
+            PlayerLoop.tweenUpdate += Update;
+            PlayerLoop.reset += () => tweens.Clear();
+        }
 
         internal static T Register<T>(T tween) where T : Tween { tweens.Add(tween); return tween; }
 

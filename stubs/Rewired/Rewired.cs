@@ -70,6 +70,16 @@ namespace Rewired
             controllers.lastActive = controllers.joystickCount > 0 ? (Controller)controllers.Joysticks[0] : controllers.Keyboard;
         }
 
+        internal void Clear()
+        {
+            raw.Clear();
+            current.Clear();
+            previous.Clear();
+            controllers.maps.Reset();
+            while (controllers.joystickCount > 0) controllers.Remove(controllers.Joysticks[0]);
+            controllers.lastActive = null;
+        }
+
         internal void NextFrame()
         {
             previous.Clear();
@@ -203,6 +213,7 @@ namespace Rewired
         {
             PlayerLoop.earlyUpdate += () => { foreach (Player p in players.Players) p.NextFrame(); };
             UnityEngine.SceneManagement.SceneManager.beforeSceneWake += () => { foreach (Player p in players.Players) p.controllers.maps.Reset(); };
+            PlayerLoop.reset += () => { foreach (Player p in players.Players) p.Clear(); };
         }
 
         // Stand-in: the host plugs a pad into a player; elementIds names the element of each action.

@@ -114,6 +114,21 @@ namespace UnityEngine
         internal static bool buildingAsset, buildingScene;
         internal static event Action earlyUpdate;
         internal static event Action<float> tweenUpdate;
+        internal static event Action reset;
+
+        // Stand-in: clears every object, pending work, time and plug-in state, so a run starts afresh.
+        public static void Reset()
+        {
+            foreach (GameObject go in SceneObjects().Where(g => g.transform.parent == null)) DestroyNow(go);
+            pendingDestroys.Clear();
+            fixedAccumulator = 0f;
+            Time.timeScale = 1f;
+            Time.time = Time.unscaledTime = Time.timeSinceLevelLoad = 0f;
+            Application.hasQuit = false;
+            EventSystems.EventSystem.current = null;
+            SceneManagement.SceneManager.ResetState();
+            reset?.Invoke();
+        }
 
         internal static void Register(GameObject go) { if (!go.isAsset) sceneObjects.Add(go); }
         internal static List<GameObject> SceneObjects() { sceneObjects.RemoveAll(g => g.destroyed); return sceneObjects.ToList(); }
@@ -207,7 +222,7 @@ namespace UnityEngine
                 if (b.awoken) Lifecycle.Call(b, "OnDestroy");
             }
             c.destroyed = true;
-            if (!(c is Transform)) c.gameObject.components.Remove(c);
+            if (!(c is Transform)) c.gameObject.components.RemoveAll(x => ReferenceEquals(x, c));
         }
 
         // Stand-in: builds a scene with the host's builder, then wakes it in creation order.

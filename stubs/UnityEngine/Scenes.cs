@@ -44,6 +44,7 @@ namespace UnityEngine.SceneManagement
             if (!builders.ContainsKey(sceneName)) { LoadScene(sceneName); return op; }
             pendingOperation = op;
             PlayerLoop.earlyUpdate += Progress;
+            PlayerLoop.reset += () => PlayerLoop.earlyUpdate -= Progress;
             void Progress()
             {
                 op.progress = Math.Min(0.9f, op.progress + 0.3f);
@@ -68,6 +69,13 @@ namespace UnityEngine.SceneManagement
             PlayerLoop.BuildScene(builders[name]);
             if (op != null) { op.progress = 1f; op.isDone = true; }
             sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
+        }
+
+        internal static void ResetState()
+        {
+            pending = null;
+            pendingOperation = null;
+            activeScene = "";
         }
 
         internal static void RaiseLoaded() { beforeSceneWake?.Invoke(); }

@@ -62,7 +62,7 @@ namespace UnityEngine
             if (newParent == parentRef) return;
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
             bool wasActive = gameObject.activeInHierarchy;
-            parentRef?.children.Remove(this);
+            parentRef?.children.RemoveAll(x => ReferenceEquals(x, this));
             parentRef = newParent;
             newParent?.children.Add(this);
             if (worldPositionStays)
