@@ -2,6 +2,7 @@ namespace LorreNex.FinalSpike
 {
     public enum GameType
     {
-        NONE, NULL, VS_SINGLES, PRACTICE
+        // No game type chosen yet; the select screen reads this state as NULL, the rest as NONE.
+        NONE, NULL = NONE, VS_SINGLES, PRACTICE
     }
 }

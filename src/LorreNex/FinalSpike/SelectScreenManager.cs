@@ -93,6 +93,7 @@ public class SelectScreenManager : MonoBehaviour {
         } else {
             numCols = 4;
         }
+        selectLoadSequence = DOTween.Sequence();
         PlaceScreenElements();
         MakeGrid();
         MoveScreenElements(0.1f);
