@@ -103,7 +103,7 @@ namespace FinalSpike.Host
             GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
             Console.WriteLine("selected: " + (selected != null ? selected.name : "(none)"));
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
-                Console.WriteLine("text " + Path(text) + ": " + text.text.Replace("\n", " | "));
+                Console.WriteLine("text " + Path(text) + ": " + (text.text ?? "").Replace("\n", " | "));
             foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>())
                 Console.WriteLine("image " + Path(image) + ": " + (image.sprite != null ? image.sprite.name : "(none)"));
         }

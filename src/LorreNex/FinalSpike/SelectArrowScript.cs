@@ -100,6 +100,7 @@ namespace LorreNex.FinalSpike
                     thisPlayer = ControllerManager.player1;
                     playerID = 1;
                 }
+                thisPlayer.controllers.maps.SetMapsEnabled(true, "UI");
             }
 
             //  Set the arrows color and cursor name
