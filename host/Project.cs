@@ -85,6 +85,10 @@ namespace FinalSpike.Host
             SceneManager.RegisterScene("Title", Scenes.Title.Build);
             SceneManager.RegisterScene("LoadingScreen", Scenes.LoadingScreen.Build);
             SceneManager.RegisterScene("SelectScreen", Scenes.SelectScreen.Build);
+            SceneManager.RegisterScene("FteliaBeach", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_FteliaBeach>(false));
+            SceneManager.RegisterScene("MiamiBeach", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_MiamiBeach>(false));
+            SceneManager.RegisterScene("MiamiBeachEvening", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_MiamiBeachEvening>(true));
+            SceneManager.RegisterScene("OdaibaBeach", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_OdaibaBeach>(false));
         }
 
         /// <summary>

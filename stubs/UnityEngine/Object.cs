@@ -187,9 +187,11 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             Component c = AddComponentUnwoken(type);
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type needed in req.types)
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+            // A scene or prefab being built already holds what its components require.
+            if (woken)
+                foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                    foreach (Type needed in req.types)
+                        if (needed != null && GetComponent(needed) == null) AddComponent(needed);
             if (woken && activeInHierarchy && c is Behaviour b) b.Activate();
             return c;
         }
