@@ -28,7 +28,7 @@ namespace FinalSpike.Tests
         static void ServeAndSpike(GameRun run, int player = 0)
         {
             run.Do("wait 3.6");
-            run.Do($"press {player} Jump", "wait 0.04", $"press {player} Spike", "wait 0.1", $"release {player} Spike", $"release {player} Jump");
+            run.Do($"press {player} Jump", "wait 0.06", $"press {player} Spike", "wait 0.1", $"release {player} Spike", $"release {player} Jump");
         }
 
         static PlayerInput_State P(int id) => (id == 0 ? GameManager.Instance.P1 : GameManager.Instance.P2).GetComponent<PlayerInput_State>();

@@ -159,10 +159,13 @@ namespace FinalSpike.Host.Scenes
             {
                 GameObject menu = Host.Build.Group("P" + (id + 1) + "Rematch", endMenu.transform, 0, id == 0 ? -600 : 600, -200).gameObject;
                 Transform options = Host.Build.UI("Options", menu.transform).transform;
-                Host.Build.Label("Rematch", options, "REMATCH", 0, 0);
-                Host.Build.Label("CharaSelect", options, "CHARACTER SELECT", 0, -60);
-                Host.Build.Label("Title", options, "TITLE", 0, -120);
-                menu.AddComponent<RematchManager>().playerID = id;
+                Text[] texts =
+                {
+                    Host.Build.Label("Rematch", options, "REMATCH", 0, 0),
+                    Host.Build.Label("CharaSelect", options, "CHARACTER SELECT", 0, -60),
+                    Host.Build.Label("Title", options, "TITLE", 0, -120),
+                };
+                menu.AddComponent<RematchManager>().With(r => { r.playerID = id; r.optionTexts = texts; });
             }
             GameObject banner = Host.Build.Picture("EndBanner", hud, null, 0, 300).gameObject;
             banner.AddComponent<CanvasGroup>().alpha = 0f;

@@ -45,6 +45,9 @@ namespace DG.Tweening
         // Applies the state at time t of the whole run (loops included).
         internal abstract void Goto(float t);
 
+        // Puts the target back to the value read at the start.
+        internal virtual void Rewind() { Goto(0f); }
+
         internal float LoopPosition(float t)
         {
             if (duration <= 0f) return 1f;
@@ -83,6 +86,8 @@ namespace DG.Tweening
         }
 
         internal override void Goto(float t) { setter(lerp(startValue, endValue, Eased(LoopPosition(t)))); }
+
+        internal override void Rewind() { setter(startValue); }
     }
 
     public sealed class Sequence : Tween
@@ -119,7 +124,13 @@ namespace DG.Tweening
         {
             int loop = duration <= 0f ? 0 : (int)Math.Min(t / duration, loops < 0 ? int.MaxValue : loops - 1);
             float position = duration <= 0f ? 0f : LoopPosition(t) * duration;
-            if (loop != lastLoop) { fired.Clear(); lastLoop = loop; lastPosition = loopType == LoopType.Yoyo && loop % 2 == 1 ? duration + 1f : -1f; }
+            if (loop != lastLoop)
+            {
+                fired.Clear();
+                lastLocal.Clear();
+                lastLoop = loop;
+                lastPosition = loopType == LoopType.Yoyo && loop % 2 == 1 ? duration + 1f : -1f;
+            }
             for (int i = 0; i < items.Count; i++)
             {
                 var (at, tween, callback) = items[i];
@@ -135,12 +146,14 @@ namespace DG.Tweening
                     if (position < at) continue;
                     tween.Begin();
                 }
-                float local = Math.Max(0f, Math.Min(position - at, tween.FullDuration));
-                float last = lastLocal.TryGetValue(tween, out float seen) ? seen : -1f;
+                // Before its place in this loop a started tween stands at its start value.
+                float local = position < at ? -1f : Math.Min(position - at, tween.FullDuration);
+                float last = lastLocal.TryGetValue(tween, out float seen) ? seen : float.NaN;
                 if (last == local) continue;
                 lastLocal[tween] = local;
+                if (local < 0f) { tween.Rewind(); continue; }
                 tween.Goto(local);
-                if (local >= tween.FullDuration && last < tween.FullDuration) tween.onComplete?.Invoke();
+                if (local >= tween.FullDuration && !(last >= tween.FullDuration)) tween.onComplete?.Invoke();
             }
             lastPosition = position;
         }
@@ -164,12 +177,20 @@ namespace DG.Tweening
             {
                 if (t.killed || t.paused || t.createdFrame >= Time.frameCount) continue;
                 if (t.TargetGone) { t.killed = true; continue; }
-                if (!t.started) t.Begin();
-                t.elapsed += dt;
-                if (t.killed) continue;
-                t.elapsed = Math.Min(t.elapsed, t.FullDuration);
-                t.Goto(t.elapsed);
-                if (t.elapsed >= t.FullDuration) { t.killed = true; t.onComplete?.Invoke(); }
+                try
+                {
+                    if (!t.started) t.Begin();
+                    t.elapsed += dt;
+                    if (t.killed) continue;
+                    t.elapsed = Math.Min(t.elapsed, t.FullDuration);
+                    t.Goto(t.elapsed);
+                    if (t.elapsed >= t.FullDuration) { t.killed = true; t.onComplete?.Invoke(); }
+                }
+                catch (NullReferenceException)
+                {
+                    // Safe mode: a tween that reaches a destroyed object is killed quietly.
+                    t.killed = true;
+                }
             }
             tweens.RemoveAll(t => t.killed);
         }

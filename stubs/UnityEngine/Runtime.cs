@@ -12,7 +12,11 @@ namespace UnityEngine
         public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
+        public static void LogException(Exception e)
+        {
+            string where = e.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
+            Console.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + " " + where);
+        }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 

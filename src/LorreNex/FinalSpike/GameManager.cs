@@ -1193,6 +1193,7 @@ namespace LorreNex.FinalSpike
 				// The exit methods above run while the state is still GAMEEND, so each of them
 				// includes the banner fade in its sequence.
 				SetGameState(GameStates.NONE);
+				stateUpdate = null;
 			}
 		}
 	}

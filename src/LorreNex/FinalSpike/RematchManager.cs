@@ -12,20 +12,22 @@ namespace LorreNex.FinalSpike
     {
         public int playerID;
         public bool isSelected;
+        public Text[] optionTexts;
 
         private int currentOption;
         private float lastVertical;
-        private Text[] optionTexts;
         private string[] optionLabels;
 
         public int CurrentOption { get { return currentOption; } }
 
         public void Init()
         {
-            optionTexts = transform.Find("Options").GetComponentsInChildren<Text>();
-            optionLabels = new string[optionTexts.Length];
-            for (int i = 0; i < optionTexts.Length; i++)
-                optionLabels[i] = optionTexts[i].text;
+            if (optionLabels == null)
+            {
+                optionLabels = new string[optionTexts.Length];
+                for (int i = 0; i < optionTexts.Length; i++)
+                    optionLabels[i] = optionTexts[i].text;
+            }
             currentOption = 0;
             isSelected = false;
             MarkOption();
@@ -33,7 +35,7 @@ namespace LorreNex.FinalSpike
 
         void Update()
         {
-            if (optionTexts == null)
+            if (optionLabels == null)
                 return;
 
             Player player = ReInput.players.GetPlayer(playerID);
