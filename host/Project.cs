@@ -88,6 +88,8 @@ namespace FinalSpike.Host
             SceneManager.RegisterScene("FteliaBeach", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_FteliaBeach>(false));
             SceneManager.RegisterScene("MiamiBeach", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_MiamiBeach>(false));
             SceneManager.RegisterScene("MiamiBeachEvening", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_MiamiBeachEvening>(true));
+            SceneManager.RegisterScene("Basics", Scenes.Examples.Basics);
+            SceneManager.RegisterScene("Sequences", Scenes.Examples.Sequences);
             SceneManager.RegisterScene("OdaibaBeach", Scenes.Stage.Builder<LorreNex.FinalSpike.LevelManager_OdaibaBeach>(false));
         }
 
