@@ -166,6 +166,31 @@ namespace FinalSpike.Tests
         }
 
         [Fact]
+        public void ABallOutAfterTimeAtEvenScoresIsADraw()
+        {
+            using var run = Stage(timeLimit: 2, p1: "Kai");
+            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump", "wait 1.3");
+            run.Tap(0, "Set", 3);
+            Assert.Equal(GameStates.GAMEEND, GameManager.Instance.CurrentGameState);
+            Assert.Contains("text EndBanner/BannerText: TOO BAD!", run.Show());
+            Assert.Equal(PlayerStates.LOSE, P(0).CurrentState);
+            Assert.Equal(PlayerStates.LOSE, P(1).CurrentState);
+        }
+
+        [Fact]
+        public void WithTheTwoPointRuleAPointAfterTimeNeedsATwoPointLead()
+        {
+            GameManager.CurrentGameType = GameType.VS_SINGLES;
+            SelectScreenManager.ChosenCharas = null;
+            using var run = new GameRun("MiamiBeach", dir => File.WriteAllText(Path.Combine(dir, "MatchSettings.json"),
+                "{\"ScoreLimit\": 1, \"TimeLimit\": 1, \"CamShakeEnabled\": true, \"TwoPointsRule\": true}"));
+            run.Do("press 0 Start", "press 1 Start", "wait 0.1", "release 0 Start", "release 1 Start");
+            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump", "press 0 MoveXAxis -1", "wait 3");
+            Assert.Equal(1, GameManager.P2TeamScore);
+            Assert.Equal(GameStates.PLAY, GameManager.Instance.CurrentGameState);
+        }
+
+        [Fact]
         public void BothOnRematchReplaysAndEitherOnCharacterSelectGoesThere()
         {
             using var run = Stage(scoreLimit: 1);
