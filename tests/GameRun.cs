@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using FinalSpike.Host;
+using LorreNex.FinalSpike;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +29,18 @@ namespace FinalSpike.Tests
             Console.SetOut(output);
             Host = new GameHost(DataDir);
             Host.Load(scene);
+        }
+
+        /// <summary>
+        /// A stage with the given match settings, P1's character (or the default pair) and game type.
+        /// </summary>
+        public static GameRun Stage(GameType type = GameType.VS_SINGLES, int scoreLimit = 21, int timeLimit = 300, bool twoPoints = false, string p1 = null)
+        {
+            GameManager.CurrentGameType = type;
+            SelectScreenManager.ChosenCharas = p1 == null ? null : new[] { p1, "Marc" };
+            SelectScreenManager.CharaColors = new[] { "Color1", "Color1" };
+            return new GameRun("MiamiBeach", dir => File.WriteAllText(Path.Combine(dir, "MatchSettings.json"), FormattableString.Invariant(
+                $"{{\"ScoreLimit\": {scoreLimit}, \"TimeLimit\": {timeLimit}, \"CamShakeEnabled\": true, \"TwoPointsRule\": {(twoPoints ? "true" : "false")}}}")));
         }
 
         public string Output => output.ToString();

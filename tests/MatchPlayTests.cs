@@ -1,4 +1,3 @@
-using System.IO;
 using LorreNex.FinalSpike;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -10,13 +9,10 @@ namespace FinalSpike.Tests
 {
     public class MatchPlayTests
     {
-        static GameRun Stage(GameType type = GameType.VS_SINGLES, int scoreLimit = 21, int timeLimit = 300, string p1 = null, string scene = "MiamiBeach")
+        // A stage whose players have both pressed Start.
+        static GameRun Stage(GameType type = GameType.VS_SINGLES, int scoreLimit = 21, int timeLimit = 300, bool twoPoints = false, string p1 = null)
         {
-            GameManager.CurrentGameType = type;
-            SelectScreenManager.ChosenCharas = p1 == null ? null : new[] { p1, "Marc" };
-            SelectScreenManager.CharaColors = new[] { "Color1", "Color1" };
-            var run = new GameRun(scene, dir => File.WriteAllText(Path.Combine(dir, "MatchSettings.json"),
-                $"{{\"ScoreLimit\": {scoreLimit}, \"TimeLimit\": {timeLimit}, \"CamShakeEnabled\": true, \"TwoPointsRule\": false}}"));
+            GameRun run = GameRun.Stage(type, scoreLimit, timeLimit, twoPoints, p1);
             run.Do("press 0 Start", "press 1 Start", "wait 0.1", "release 0 Start", "release 1 Start");
             return run;
         }
@@ -180,11 +176,7 @@ namespace FinalSpike.Tests
         [Fact]
         public void WithTheTwoPointRuleAPointAfterTimeNeedsATwoPointLead()
         {
-            GameManager.CurrentGameType = GameType.VS_SINGLES;
-            SelectScreenManager.ChosenCharas = null;
-            using var run = new GameRun("MiamiBeach", dir => File.WriteAllText(Path.Combine(dir, "MatchSettings.json"),
-                "{\"ScoreLimit\": 1, \"TimeLimit\": 1, \"CamShakeEnabled\": true, \"TwoPointsRule\": true}"));
-            run.Do("press 0 Start", "press 1 Start", "wait 0.1", "release 0 Start", "release 1 Start");
+            using var run = Stage(scoreLimit: 1, timeLimit: 1, twoPoints: true);
             run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump", "press 0 MoveXAxis -1", "wait 3");
             Assert.Equal(1, GameManager.P2TeamScore);
             Assert.Equal(GameStates.PLAY, GameManager.Instance.CurrentGameState);

@@ -1,4 +1,3 @@
-using System.IO;
 using LorreNex.FinalSpike;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,14 +8,6 @@ namespace FinalSpike.Tests
 {
     public class MatchTests
     {
-        static GameRun Stage(GameType type = GameType.VS_SINGLES, int scoreLimit = 21, int timeLimit = 300)
-        {
-            GameManager.CurrentGameType = type;
-            SelectScreenManager.ChosenCharas = null;
-            return new GameRun("MiamiBeach", dir => File.WriteAllText(Path.Combine(dir, "MatchSettings.json"),
-                $"{{\"ScoreLimit\": {scoreLimit}, \"TimeLimit\": {timeLimit}, \"CamShakeEnabled\": true, \"TwoPointsRule\": false}}"));
-        }
-
         // Both players confirm; the first serve hangs over P1's side about 4.6 s later.
         static void Confirm(GameRun run, bool both = true)
         {
@@ -38,7 +29,7 @@ namespace FinalSpike.Tests
         [Fact]
         public void StartTogglesConfirmationsAndBothStartPlay()
         {
-            using var run = Stage(timeLimit: 120);
+            using var run = GameRun.Stage(timeLimit: 120);
             run.Do("wait 0.1");
             Assert.Equal("120", Text("Timer"));
             run.Tap(0, "Start");
@@ -55,7 +46,7 @@ namespace FinalSpike.Tests
         [Fact]
         public void TheServeCountsDownThenTheBallHangsOverTheServerWithTheServeLine()
         {
-            using var run = Stage();
+            using var run = GameRun.Stage();
             Confirm(run);
             Assert.Equal("3", Text("Countdown"));
             Assert.Equal(new Vector3(-12, -8.5f, 0).x, GameObject.Find("BallServeAlert").transform.position.x);
@@ -70,7 +61,7 @@ namespace FinalSpike.Tests
         [Fact]
         public void PlayersRunJumpShortHopCrouchSlideAndFastFall()
         {
-            using var run = Stage();
+            using var run = GameRun.Stage();
             run.Do("press 0 MoveXAxis -1", "wait 0.2");
             Assert.Equal(PlayerStates.RUNNING, P(0).CurrentState);
             Assert.True(GameManager.Instance.P1.transform.position.x < -13.5f);
@@ -108,7 +99,7 @@ namespace FinalSpike.Tests
         [Fact]
         public void ASpikedServeCrossesTheNetScoresAndTheScorerServesNext()
         {
-            using var run = Stage();
+            using var run = GameRun.Stage();
             Confirm(run);
             ServeAndSpike(run);
             Assert.Equal(BallStates.SPIKED, GameManager.Instance.BallScript.CurrentState);
