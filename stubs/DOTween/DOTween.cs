@@ -14,7 +14,7 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo }
     public enum Ease { Linear }
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum LogBehaviour { ErrorsOnly }
 
     public struct Color2
     {

@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace Rewired
 {
-    public enum ControllerType { Keyboard, Mouse, Joystick, Custom }
+    public enum ControllerType { Keyboard, Joystick }
     public enum AxisRange { Full, Positive, Negative }
     public enum Pole { Positive, Negative }
     public enum InputActionType { Axis, Button }

@@ -52,7 +52,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time, -1f)); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add((methodName, Time.time + time, repeatRate)); }
-        public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.name == methodName); }
         public bool IsInvoking(string methodName) { return invokes.Any(i => i.name == methodName); }
 
@@ -100,7 +99,6 @@ namespace UnityEngine
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameTime * timeScale; } }
         public static float unscaledDeltaTime { get { return frameTime; } }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static int frameCount { get; internal set; }
     }
@@ -123,7 +121,7 @@ namespace UnityEngine
             pendingDestroys.Clear();
             fixedAccumulator = 0f;
             Time.timeScale = 1f;
-            Time.time = Time.unscaledTime = Time.timeSinceLevelLoad = 0f;
+            Time.time = Time.timeSinceLevelLoad = 0f;
             Application.hasQuit = false;
             EventSystems.EventSystem.current = null;
             SceneManagement.SceneManager.ResetState();
@@ -159,7 +157,6 @@ namespace UnityEngine
         {
             float dt = Time.frameTime * Time.timeScale;
             Time.frameCount++;
-            Time.unscaledTime += Time.frameTime;
             Time.time += dt;
             Time.timeSinceLevelLoad += dt;
             earlyUpdate?.Invoke();

@@ -7,8 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public class Transform : Component, IEnumerable
     {
         [SerializeField] Vector3 m_LocalPosition;
@@ -98,11 +96,8 @@ namespace UnityEngine
                 foreach (Transform t in child.Tree()) yield return t;
         }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
+        // Moves in the transform's own space, as Unity's default does.
+        public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
