@@ -104,7 +104,15 @@ namespace FinalSpike.Tests
             ServeAndSpike(run);
             Assert.Equal(BallStates.SPIKED, GameManager.Instance.BallScript.CurrentState);
             Assert.Contains("[sound] BallSpike", run.Output);
-            run.Do("wait 1.5");
+            run.Do("wait 0.8");
+            Transform crowd = GameObject.Find("Spectators").transform;
+            float highest = 0f;
+            for (int i = 0; i < 35; i++)
+            {
+                run.Do("wait 0.02");
+                foreach (Transform spectator in crowd) highest = Mathf.Max(highest, spectator.localPosition.y);
+            }
+            Assert.True(highest > 0.2f);
             Assert.Equal(1, GameManager.P1TeamScore);
             Assert.Equal(0, GameManager.P2TeamScore);
             Assert.Contains("[sound] Cheer", run.Output);
