@@ -41,7 +41,6 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keptAcrossLoads = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null, false); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
@@ -258,7 +257,6 @@ namespace UnityEngine
             foreach (Component c in gameObject.components) if (c is T t && !c.destroyed) return t;
             return default(T);
         }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
