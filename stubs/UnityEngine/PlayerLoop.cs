@@ -233,7 +233,7 @@ namespace UnityEngine
             Time.timeSinceLevelLoad = 0f;
             var fresh = SceneObjects().Where(g => !g.woken).ToList();
             foreach (GameObject go in fresh) go.woken = true;
-            SceneManagement.SceneManager.RaiseLoaded();
+            SceneManagement.SceneManager.RaiseBeforeWake();
             foreach (GameObject go in fresh)
                 if (go.activeInHierarchy)
                     foreach (Behaviour b in go.components.OfType<Behaviour>().ToList()) b.Activate();

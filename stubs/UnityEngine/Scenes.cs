@@ -11,8 +11,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single }
-
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
@@ -20,8 +18,6 @@ namespace UnityEngine.SceneManagement
         static string pending;
         static AsyncOperation pendingOperation;
         internal static event Action beforeSceneWake;
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         // Stand-in: the host registers the builder of each scene under its name.
         public static void RegisterScene(string name, Action builder) { builders[name] = builder; }
@@ -68,7 +64,6 @@ namespace UnityEngine.SceneManagement
             Console.WriteLine("[scene] " + name);
             PlayerLoop.BuildScene(builders[name]);
             if (op != null) { op.progress = 1f; op.isDone = true; }
-            sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
         }
 
         internal static void ResetState()
@@ -78,7 +73,7 @@ namespace UnityEngine.SceneManagement
             activeScene = "";
         }
 
-        internal static void RaiseLoaded() { beforeSceneWake?.Invoke(); }
+        internal static void RaiseBeforeWake() { beforeSceneWake?.Invoke(); }
     }
 }
 
