@@ -40,11 +40,6 @@ public class ControllerManager : MonoBehaviour
     static void OnControllerDisconnected(ControllerStatusChangedEventArgs args)
     {
         Debug.Log("A controller was disconnected! Name = " + args.name + " Id = " + args.controllerId + " Type = " + args.controllerType);
-    }
-
-    static void OnControllerPreDisconnect(ControllerStatusChangedEventArgs args)
-    {
-        Debug.Log("A controller is being disconnected! Name = " + args.name + " Id = " + args.controllerId + " Type = " + args.controllerType);
 
         //Refresh prompts
         ButtonPromptScript[] prompts = UnityEngine.Object.FindObjectsOfType<ButtonPromptScript>();
@@ -52,6 +47,11 @@ public class ControllerManager : MonoBehaviour
         {
             i.ReloadButtons();
         }
+    }
+
+    static void OnControllerPreDisconnect(ControllerStatusChangedEventArgs args)
+    {
+        Debug.Log("A controller is being disconnected! Name = " + args.name + " Id = " + args.controllerId + " Type = " + args.controllerType);
     }
 
     /// <summary>

@@ -125,6 +125,7 @@ namespace FinalSpike.Tests
             Assert.Contains("text DynamicText(Clone)/BGText: P1 Out of Bounds!", run.Show());
             Assert.Equal(12f, GameObject.Find("BallServeAlert").transform.position.x);
             Assert.Equal(0, GameManager.P1TeamScore + GameManager.P2TeamScore);
+            Assert.DoesNotContain("Exception", run.Output);
         }
 
         [Fact]

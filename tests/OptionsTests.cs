@@ -48,7 +48,9 @@ namespace FinalSpike.Tests
             Assert.Equal(15, saved["ScoreLimit"].AsInt);
             Assert.Equal(-1, saved["TimeLimit"].AsInt);
             Assert.True(saved["TwoPointsRule"].AsBool);
-            Title.ResetOptionsToDefault();
+            Down(run, 1);
+            Assert.Equal("DefaultBtn", EventSystem.current.currentSelectedGameObject.name);
+            run.Tap(0, "UISubmit");
             Assert.Equal("21", Title.matchPointDropdownMenu.captionText.text);
             Assert.Equal("300", Title.matchTimerDropdownMenu.captionText.text);
             Assert.True(Title.camShakeToggle.isOn);
@@ -67,6 +69,7 @@ namespace FinalSpike.Tests
             using var run = new GameRun("Title", dir => File.Delete(Path.Combine(dir, "MatchSettings.json")));
             JSONNode written = Read(run, "MatchSettings.json");
             Assert.Equal(21, written["ScoreLimit"].AsInt);
+            Assert.Equal(300, written["TimeLimit"].AsInt);
             Assert.True(written["CamShakeEnabled"].AsBool);
             Assert.Equal("21", Title.matchPointDropdownMenu.captionText.text);
         }
@@ -89,7 +92,9 @@ namespace FinalSpike.Tests
             Down(run, 1);
             run.Tap(0, "UISubmit");
             Assert.Equal(-11f, Read(run, "Preferences.json")["MusicVolume"].AsFloat);
-            PlayerPrefs_FSpike.instance.DefaultAudioPrefs();
+            Down(run, 1);
+            Assert.Equal("DefaultBtn", EventSystem.current.currentSelectedGameObject.name);
+            run.Tap(0, "UISubmit");
             Assert.Equal(-15f, AudioManager.instance.MusicVolumeSlider.value);
             Assert.True(Project.Mixer.GetFloat("SFXVolume", out float sfx) && sfx == -9f);
         }
@@ -120,6 +125,9 @@ namespace FinalSpike.Tests
             run.Tap(0, "UICancel");
             Assert.False(mapper.isOpen);
             Assert.Contains("[sound] Cancel", run.Output);
+            run.Do("wait 1");
+            Assert.Equal(TitleScreenStates.OPTIONS, Title.CurrentState);
+            Assert.Equal("MatchSettingsBtn", EventSystem.current.currentSelectedGameObject.name);
         }
 
         [Fact]
@@ -135,6 +143,7 @@ namespace FinalSpike.Tests
             run.Do("disconnect 0");
             Assert.Contains("A controller is being disconnected! Name = Pad 0", run.Output);
             Assert.Contains("A controller was disconnected! Name = Pad 0", run.Output);
+            Assert.Contains("image SubmitPrompt/Button_UISubmit: F", run.Show());
         }
 
         [Fact]

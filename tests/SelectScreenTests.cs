@@ -126,6 +126,11 @@ namespace FinalSpike.Tests
             Assert.Null(GameObject.Find("P2Icon"));
             run.Tap(0, "UISubmit");
             Assert.NotNull(GameObject.Find("P2Icon"));
+            run.Tap(0, "UISubmit", 0.5f);
+            run.Do("press 0 UIHorizontal 1", "wait 0.1", "release 0 UIHorizontal", "wait 0.7");
+            run.Tap(0, "UISubmit");
+            run.Do("wait 5");
+            Assert.Contains("[scene] MiamiBeach", run.Output);
         }
 
         [Fact]

@@ -49,19 +49,19 @@ namespace FinalSpike.Host.Scenes
             Dropdown timer = Choice("MatchTimerDropdown", matchMenu.transform, -200, "120", "180", "300", "∞");
             Toggle shake = Host.Build.UI("CamShakeToggle", matchMenu.transform, 0, -300).AddComponent<Toggle>();
             Toggle twoPoints = Host.Build.UI("TwoPointsToggle", matchMenu.transform, 0, -400).AddComponent<Toggle>();
-            Host.Build.Button("SaveBtn", matchMenu.transform, "SAVE", -200, -500, () => manager.SaveMatchSettings());
-            Host.Build.Button("DefaultBtn", matchMenu.transform, "DEFAULT", 200, -500, () => manager.ResetOptionsToDefault());
+            Host.Build.Button("SaveBtn", matchMenu.transform, "SAVE", 0, -500, () => manager.SaveMatchSettings());
+            Host.Build.Button("DefaultBtn", matchMenu.transform, "DEFAULT", 0, -600, () => manager.ResetOptionsToDefault());
 
             GameObject controlsMenu = Menu("Controls Menu", canvas);
-            controlsMenu.AddComponent<ControlMapper>();
+            controlsMenu.AddComponent<ControlMapper>().ScreenClosedEvent += () => manager.MenuSwitch(manager.optionsMenu);
 
             GameObject soundMenu = Menu("Sound Settings Menu", canvas);
             Slider music = Volume("MusicSlider", soundMenu.transform, -100, audio.TuneMusic);
             Slider sfx = Volume("SFXSlider", soundMenu.transform, -200, audio.TuneSFX);
             Host.Build.Set(audio, "musicVolumeSlider", music);
             Host.Build.Set(audio, "sfxVolumeSlider", sfx);
-            Host.Build.Button("SaveBtn", soundMenu.transform, "SAVE", -200, -300, () => PlayerPrefs_FSpike.instance.SaveAudioPrefs());
-            Host.Build.Button("DefaultBtn", soundMenu.transform, "DEFAULT", 200, -300, () => PlayerPrefs_FSpike.instance.DefaultAudioPrefs());
+            Host.Build.Button("SaveBtn", soundMenu.transform, "SAVE", 0, -300, () => PlayerPrefs_FSpike.instance.SaveAudioPrefs());
+            Host.Build.Button("DefaultBtn", soundMenu.transform, "DEFAULT", 0, -400, () => PlayerPrefs_FSpike.instance.DefaultAudioPrefs());
 
             GameObject creditsMenu = Menu("Credits Menu", canvas);
             Host.Build.Label("CreditsPage", creditsMenu.transform, "CREDITS").gameObject.AddComponent<CreditsPageScroll>();

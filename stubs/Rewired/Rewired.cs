@@ -258,8 +258,9 @@ namespace Rewired.UI.ControlMapper
     public class ControlMapper : MonoBehaviour
     {
         [NonSerialized] public bool isOpen;
+        public event Action ScreenClosedEvent;
         public void Open() { isOpen = true; }
-        public void Close(bool save) { isOpen = false; }
+        public void Close(bool save) { isOpen = false; ScreenClosedEvent?.Invoke(); }
     }
 }
 

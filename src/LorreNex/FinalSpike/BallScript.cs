@@ -185,8 +185,8 @@ namespace LorreNex.FinalSpike
             }
 
             // Rising above 2.25 viewport heights after entering play ends the rally as out of
-            // bounds.
-            if(inPlay)
+            // bounds, once per ball.
+            if(inPlay && !ballOut)
                 if(Camera.main.WorldToViewportPoint(transform.position).y >= 2.25f)
                     BallOutOfBounds();
 

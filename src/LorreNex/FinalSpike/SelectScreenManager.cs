@@ -111,11 +111,12 @@ public class SelectScreenManager : MonoBehaviour {
 
     private void SelectingCharasUpdateLoop() {
         // The first player to lock in a character hands the stage choice to the other player. P1
-        // is checked first, so if both picks land in the same frame, P2 chooses the stage. The
-        // value stays fixed until it is reset on returning from stage select.
+        // is checked first, so if both picks land in the same frame, P2 chooses the stage. In
+        // practice P1 picks both characters and keeps the stage choice. The value stays fixed
+        // until it is reset on returning from stage select.
         if (stageChooser == -1) {
             if (currentSelectedCharacters[0] != null) {
-                stageChooser = 1;
+                stageChooser = GameManager.CurrentGameType == GameType.PRACTICE ? 0 : 1;
             } else if (currentSelectedCharacters[1] != null) {
                 stageChooser = 0;
             }

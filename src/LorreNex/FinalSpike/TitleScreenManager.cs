@@ -124,8 +124,7 @@ namespace LorreNex.FinalSpike
         }
 
         /// <summary>
-        /// When no settings file is found, defaults are written and then shown. Those defaults do
-        /// not include TimeLimit, so the timer dropdown keeps its current value.
+        /// When no settings file is found, defaults are written and then shown.
         /// </summary>
         private void MatchSettingsCheck()
         {
@@ -139,6 +138,7 @@ namespace LorreNex.FinalSpike
             {
                 JSONClass newPrefs = new JSONClass();
                 newPrefs["ScoreLimit"].AsInt = 21;
+                newPrefs["TimeLimit"].AsInt = 300;
                 newPrefs["CamShakeEnabled"].AsBool = true;
                 newPrefs["TwoPointsRule"].AsBool = false;
 
