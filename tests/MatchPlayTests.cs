@@ -23,6 +23,12 @@ namespace FinalSpike.Tests
             run.Do("wait 5.3", "press 0 Jump", "wait 0.06", "press 0 Spike", "wait 0.1", "release 0 Spike", "release 0 Jump");
         }
 
+        // From the confirmation: P1 jumps into the hanging serve and bumps it up.
+        static void Bump(GameRun run)
+        {
+            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump");
+        }
+
         // From the confirmation: P1 slides under the hanging serve and jumps out of the slide into it.
         static void Charge(GameRun run)
         {
@@ -39,7 +45,7 @@ namespace FinalSpike.Tests
         public void ABumpLiftsTheBallAndASetSendsItWithTheSetVelocity()
         {
             using var run = Stage();
-            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump");
+            Bump(run);
             Assert.Contains("[sound] BallPlayerHit", run.Output);
             Assert.Equal(BallStates.HITUP, GameManager.Instance.BallScript.CurrentState);
             Assert.True(GameManager.Instance.Ball.transform.position.y > 3f);
@@ -119,7 +125,8 @@ namespace FinalSpike.Tests
         public void ABallAboveTheViewIsOutOfBoundsAndTheOtherSideServes()
         {
             using var run = Stage(p1: "Kai");
-            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump", "wait 1.3");
+            Bump(run);
+            run.Do("wait 1.3");
             run.Tap(0, "Set", 2.5f);
             Assert.True(GameManager.Instance.BallScript.BallOut);
             Assert.Contains("text DynamicText(Clone)/BGText: P1 Out of Bounds!", run.Show());
@@ -132,7 +139,8 @@ namespace FinalSpike.Tests
         public void TheClockCountsDownAlertsAndThePointAfterTimeEndsTheMatch()
         {
             using var run = Stage(timeLimit: 12);
-            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump", "wait 12.5");
+            Bump(run);
+            run.Do("wait 12.5");
             Assert.Equal("0", Text("Timer"));
             Assert.Contains("[sound] HalfTimeAlert", run.Output);
             Assert.Contains("[sound] QuarterTimeAlert", run.Output);
@@ -166,7 +174,8 @@ namespace FinalSpike.Tests
         public void ABallOutAfterTimeAtEvenScoresIsADraw()
         {
             using var run = Stage(timeLimit: 2, p1: "Kai");
-            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump", "wait 1.3");
+            Bump(run);
+            run.Do("wait 1.3");
             run.Tap(0, "Set", 3);
             Assert.Equal(GameStates.GAMEEND, GameManager.Instance.CurrentGameState);
             Assert.Contains("text EndBanner/BannerText: TOO BAD!", run.Show());
@@ -178,7 +187,8 @@ namespace FinalSpike.Tests
         public void WithTheTwoPointRuleAPointAfterTimeNeedsATwoPointLead()
         {
             using var run = Stage(scoreLimit: 1, timeLimit: 1, twoPoints: true);
-            run.Do("wait 5.3", "press 0 Jump", "wait 0.3", "release 0 Jump", "press 0 MoveXAxis -1", "wait 3");
+            Bump(run);
+            run.Do("press 0 MoveXAxis -1", "wait 3");
             Assert.Equal(1, GameManager.P2TeamScore);
             Assert.Equal(GameStates.PLAY, GameManager.Instance.CurrentGameState);
         }
