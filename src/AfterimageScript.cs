@@ -57,7 +57,9 @@ public class AfterimageScript : MonoBehaviour
 
     void StartSpawnTrail()
     {
-        InvokeRepeating("SpawnTrail", 0f, spawnInterval);
+        // The first enable runs OnEnable and then Start; only one repeat may run.
+        if (!IsInvoking("SpawnTrail"))
+            InvokeRepeating("SpawnTrail", 0f, spawnInterval);
     }
 
     void StopSpawnTrail()

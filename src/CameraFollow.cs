@@ -27,9 +27,8 @@ public class CameraFollow : MonoBehaviour
 			// takes.
 			transform.position = Vector3.SmoothDamp(transform.position, destination, ref velocity, dampTime);
 		} else {
-            // Needs an object named "Player"; otherwise Find returns null and this throws every
-            // frame.
-            target = GameObject.Find("Player").transform;
+            // Looks for an object named "Player" each frame until one is found.
+            target = GameObject.Find("Player")?.transform;
         }
 	}
 }

@@ -108,7 +108,7 @@ public class Controller2D : MonoBehaviour {
 
 					// Blocks at the hit minus skin. Shortening rayLength makes later rays count
 					// only closer hits.
-					if (!raycastCont.collisionsInfo.climbingSlope || slopeAngle >= maxSlopeAngle) {
+					if (!raycastCont.collisionsInfo.climbingSlope || slopeAngle > maxSlopeAngle) {
 						_deltaMov.x = (hit.distance - raycastCont.SkinWidth) * dirX;
 						rayLength = hit.distance;
 						
@@ -250,7 +250,7 @@ public class Controller2D : MonoBehaviour {
 			if (slopeAngle > maxSlopeAngle){
 				// x is the vertical gap divided by tan of the angle, pointing the way the normal
 				// leans, which is down the slope.
-				_deltaMov.x = Mathf.Abs(_deltaMov.y - currentHit.distance) / Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Sign(currentHit.normal.x);
+				_deltaMov.x = (Mathf.Abs(_deltaMov.y) - currentHit.distance) / Mathf.Tan(slopeAngle * Mathf.Deg2Rad) * Mathf.Sign(currentHit.normal.x);
 				raycastCont.collisionsInfo.slopeAngle = slopeAngle;
 				raycastCont.collisionsInfo.slidingDownSlope = true;
 				raycastCont.collisionsInfo.slopeNormal = currentHit.normal;

@@ -85,8 +85,9 @@ public class DynamicTextScript : MonoBehaviour
 
     void DestroyObject()
     {
-        // Destroy(this) removes only this component, not the GameObject.
-        Destroy(this);
+        // The object is destroyed when the fade-out ends: FadeOut starts it inSpeed later and it
+        // lasts one second.
+        Destroy(gameObject, inSpeed + 1f);
     }
 
 }

@@ -49,10 +49,12 @@ namespace FinalSpike.Tests
             Assert.Contains("[sound] BallPlayerHit", run.Output);
             Assert.Equal(BallStates.HITUP, GameManager.Instance.BallScript.CurrentState);
             Assert.True(GameManager.Instance.Ball.transform.position.y > 3f);
-            run.Do("wait 1.3");
+            run.Do("wait 1.5");
             run.Tap(0, "Set", 0.5f);
             Assert.Contains("New vel: (8.00, 45.00)", run.Output);
             Assert.Contains("[sound] BallSetHit", run.Output);
+            run.Tap(0, "Set", 0.5f);
+            Assert.False(P(0).GetComponentInChildren<PlayerSpike>().HandActive);
         }
 
         [Fact]
@@ -84,7 +86,7 @@ namespace FinalSpike.Tests
             run.Do("press 0 Jump", "wait 0.06", "press 0 Spike", "wait 0.06");
             Assert.Equal(0f, Time.timeScale);
             Assert.NotEqual(cameraHome, GameObject.Find("EffectsCamera").transform.position);
-            run.Do("wait 0.04", "release 0 Spike", "release 0 Jump", "wait 0.5");
+            run.Do("wait 0.04", "release 0 Spike", "release 0 Jump", "wait 0.7");
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(cameraHome, GameObject.Find("EffectsCamera").transform.position);
             int mark = run.Output.Length;
@@ -126,7 +128,7 @@ namespace FinalSpike.Tests
         {
             using var run = Stage(p1: "Kai");
             Bump(run);
-            run.Do("wait 1.3");
+            run.Do("wait 1.5");
             run.Tap(0, "Set", 2.5f);
             Assert.True(GameManager.Instance.BallScript.BallOut);
             Assert.Contains("text DynamicText(Clone)/BGText: P1 Out of Bounds!", run.Show());
@@ -158,10 +160,12 @@ namespace FinalSpike.Tests
             Spike(run);
             run.Do("wait 1.5");
             Assert.Equal(GameStates.GAMEEND, GameManager.Instance.CurrentGameState);
-            Assert.Contains("text EndBanner/BannerText: THIS GAME'S WINNER", run.Show());
+            string ended = run.Show();
+            Assert.Contains("text EndBanner/BannerText: THIS GAME'S WINNER", ended);
+            Assert.Contains("text DynamicText(Clone)/BGText: GAME SET!", ended);
             run.Do("wait 2");
             string screen = run.Show();
-            Assert.Contains("text DynamicText(Clone)/BGText: GAME SET!", screen);
+            Assert.DoesNotContain("GAME SET!", screen);
             Assert.Contains("image GameEndMenu/WinnerImage: Rosa_Victory", screen);
             Assert.Contains("text EndBanner/BannerText: Rosa Almeida", screen);
             Assert.Contains("text Options/Rematch: > REMATCH", screen);
@@ -175,7 +179,7 @@ namespace FinalSpike.Tests
         {
             using var run = Stage(timeLimit: 2, p1: "Kai");
             Bump(run);
-            run.Do("wait 1.3");
+            run.Do("wait 1.5");
             run.Tap(0, "Set", 3);
             Assert.Equal(GameStates.GAMEEND, GameManager.Instance.CurrentGameState);
             Assert.Contains("text EndBanner/BannerText: TOO BAD!", run.Show());
@@ -186,11 +190,20 @@ namespace FinalSpike.Tests
         [Fact]
         public void WithTheTwoPointRuleAPointAfterTimeNeedsATwoPointLead()
         {
-            using var run = Stage(scoreLimit: 1, timeLimit: 1, twoPoints: true);
-            Bump(run);
-            run.Do("press 0 MoveXAxis -1", "wait 3");
-            Assert.Equal(1, GameManager.P2TeamScore);
-            Assert.Equal(GameStates.PLAY, GameManager.Instance.CurrentGameState);
+            using (var run = Stage(scoreLimit: 1, timeLimit: 1, twoPoints: true))
+            {
+                Bump(run);
+                run.Do("press 0 MoveXAxis -1", "wait 3");
+                Assert.Equal(1, GameManager.P2TeamScore);
+                Assert.Equal(GameStates.PLAY, GameManager.Instance.CurrentGameState);
+            }
+            using var twoUp = Stage(scoreLimit: 2, timeLimit: 4, twoPoints: true);
+            Spike(twoUp);
+            twoUp.Do("wait 5");
+            Assert.Equal("0", Text("Timer"));
+            twoUp.Do("press 0 Jump", "wait 0.06", "press 0 Spike", "wait 0.1", "release 0 Spike", "release 0 Jump", "wait 1.5");
+            Assert.Equal(2, GameManager.P1TeamScore);
+            Assert.Equal(GameStates.GAMEEND, GameManager.Instance.CurrentGameState);
         }
 
         [Fact]

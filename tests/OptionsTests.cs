@@ -195,6 +195,8 @@ namespace FinalSpike.Tests
             GameObject camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             camera.transform.position = new Vector3(0, 0, -10);
             camera.AddComponent<CameraFollow>();
+            run.Do("wait 0.1");
+            Assert.DoesNotContain("Exception", run.Output);
             new GameObject("Player").transform.position = new Vector3(10, 5, 0);
             run.Do("wait 0.2");
             float halfway = camera.transform.position.x;

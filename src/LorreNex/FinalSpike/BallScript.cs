@@ -274,7 +274,10 @@ namespace LorreNex.FinalSpike
                         ProcessCollisions(hit);
                     }
                     else
+                    {
+                        isCheckingCollisions = false;
                         return;
+                    }
                 }
             }
 
@@ -307,7 +310,10 @@ namespace LorreNex.FinalSpike
                         ProcessCollisions(hit);
                     }
                     else
+                    {
+                        isCheckingCollisions = false;
                         return;
+                    }
                 }
             }
 
@@ -348,7 +354,10 @@ namespace LorreNex.FinalSpike
                         ProcessCollisions(hit);
                     }
                     else
+                    {
+                        isCheckingCollisions = false;
                         return;
+                    }
                 }
             }
 
@@ -706,6 +715,8 @@ namespace LorreNex.FinalSpike
                     RaycastHit2D hit = Physics2D.Raycast(transform.position, newVelocity, Mathf.Infinity, raycastCont.collMask);
                     if(hit.collider != null)
                     {
+                        // A fade left from the last guide would recolour and then hide this one.
+                        lineRen.DOKill();
                         lineRen.enabled = true;
                         lineRen.SetPositions(new Vector3[2] { transform.position, hit.point });
                         lineRen.startColor = col.GetComponent<SpriteRenderer>().color;

@@ -55,8 +55,8 @@ namespace LorreNex.FinalSpike
                     }
                     else
                     {
-                        //Erase it when timer delta goes below 1f
-                        if (timer > 0f && timer < 1f)
+                        //Erase it once the countdown has run out
+                        if (timer <= 0f)
                         {
                             countdown.text = string.Empty;
                         }

@@ -37,6 +37,7 @@ namespace LorreNex.FinalSpike {
         /// </summary>
         IEnumerator ShakeCam(float shakeDuration, bool doHitstop) {
             float t = 0;
+            IsShaking = true;
             if (doHitstop) {
                 Time.timeScale = 0.0F;
             }
@@ -71,11 +72,12 @@ namespace LorreNex.FinalSpike {
         }
 
         /// <summary>
-        /// Always sets timeScale to 1, overriding any other scale set meanwhile.
+        /// Always sets timeScale to 1, overriding any other scale set meanwhile. Every running shake
+        /// ends here, since they were started from an IEnumerator and not by name.
         /// </summary>
         void StopShaking() {
             Time.timeScale = 1.0F;
-            StopCoroutine("ShakeCam");
+            StopAllCoroutines();
             mainCamera.transform.position = camPos;
             IsShaking = false;
         }

@@ -12,8 +12,8 @@ namespace LorreNex.FinalSpike
   
     private void Update() {
       if (GameManager.Instance.Ball != null)  {
-        // Sits 0.4 units behind the ball on x every frame.
-        transform.position = new Vector3(GameManager.Instance.Ball.transform.position.x - 0.4f, GameManager.Instance.Ball.transform.position.y, GameManager.Instance.Ball.transform.position.z);
+        // Sits 0.4 units behind the ball on x every frame, against its x velocity.
+        transform.position = new Vector3(GameManager.Instance.Ball.transform.position.x - 0.4f * Mathf.Sign(GameManager.Instance.Ball.GetComponent<PhysicsObject_Raycast>().CurrentVelocity.x), GameManager.Instance.Ball.transform.position.y, GameManager.Instance.Ball.transform.position.z);
       }else{
         Destroy(gameObject);
       }

@@ -438,9 +438,9 @@ namespace LorreNex.FinalSpike
 
 					// going with the two point rule
 					case true:
-						// Both the score limit and a lead of more than two are needed. With a
-						// limit of 11, 14 to 11 ends the match and 13 to 11 does not.
-						if((P1TeamScore - 2 > P2TeamScore && P1TeamScore >= ScoreLimit) || (P2TeamScore - 2 > P1TeamScore && P2TeamScore >= ScoreLimit))
+						// Both the score limit and a lead of at least two are needed. With a
+						// limit of 11, 13 to 11 ends the match and 12 to 11 does not.
+						if((P1TeamScore - 2 >= P2TeamScore && P1TeamScore >= ScoreLimit) || (P2TeamScore - 2 >= P1TeamScore && P2TeamScore >= ScoreLimit))
 						{
 							SetGameState(GameStates.GAMEEND);
 						}

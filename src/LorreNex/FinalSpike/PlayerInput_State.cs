@@ -359,6 +359,7 @@ namespace LorreNex.FinalSpike{
         /// </summary>
         public void ResetFatigue() {
             currentFatigue = 0;
+            CancelInvoke("EndStun");
             EndStun();
         }
 

@@ -144,7 +144,7 @@ namespace LorreNex.FinalSpike
             // Starts behind the player and sweeps to -45°, mirrored by the sign of facingDir.
             transform.localRotation = Quaternion.Euler(0, 0, -180 * parentRaycastCont.collisionsInfo.facingDir);
             stateManager.SetCurrentState(PlayerStates.SETTING);
-            transform.DOLocalRotate(new Vector3(0, 0, -45 * parentRaycastCont.collisionsInfo.facingDir), spikeSwingSpeed * 2.0f).OnComplete(() => ReturnPos(false));
+            transform.DOLocalRotate(new Vector3(0, 0, -45 * parentRaycastCont.collisionsInfo.facingDir), spikeSwingSpeed * 2.0f).OnComplete(() => ReturnPos(true));
             AudioManager.instance.PlaySFX("SpikeSwing");
         }
 

@@ -15,7 +15,7 @@ namespace LorreNex.FinalSpike
         /// <summary>
         /// Tracks the current band so colour and text tweens start once per band change, not every
         /// frame. It starts at 0, so the green branch first runs only after the bar has left the
-        /// green band.
+        /// green band. Hiding sets it to -1, so the bar's band is applied afresh when it shows again.
         /// </summary>
         private int fatigueLevel;
         public bool staminaBarVisible;
@@ -90,6 +90,7 @@ namespace LorreNex.FinalSpike
             GetComponentInChildren<Text>().DOText(string.Empty, 0);
             GetComponent<CanvasGroup>().DOFade(0, 0.25f);
             staminaBarVisible = false;
+            fatigueLevel = -1;
         }
     }
 }

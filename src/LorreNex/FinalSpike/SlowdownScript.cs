@@ -100,6 +100,7 @@ namespace LorreNex.FinalSpike {
             ppb.profile.colorGrading.settings = settings;
 
             if (currentCamSize - Time.unscaledDeltaTime > targetCamOrthoSize){
+              currentCamSize -= Time.unscaledDeltaTime * 2;
               Camera.main.orthographicSize -= Time.unscaledDeltaTime * 2;
               // Both cameras shrink together so their views stay matched.
               GameObject.FindGameObjectWithTag("EffectsCamera").GetComponent<Camera>().orthographicSize -= Time.unscaledDeltaTime * 2;
