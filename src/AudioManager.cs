@@ -114,6 +114,12 @@ public class AudioManager : MonoBehaviour
         savedSfxVolume = prefs["SFXVolume"].AsFloat;
 
         oneShotAudio = Resources.Load("Prefabs/OneShotAudio") as GameObject;
+
+        // Sources for non-looping music and for the SFX volume test, on the mixer's groups.
+        musicAuSource = gameObject.AddComponent<AudioSource>();
+        musicAuSource.outputAudioMixerGroup = mixer.FindMatchingGroups("Music")[0];
+        soundAuSource = gameObject.AddComponent<AudioSource>();
+        soundAuSource.outputAudioMixerGroup = mixer.FindMatchingGroups("SFX")[0];
 	}
 
     #region Monobehavior

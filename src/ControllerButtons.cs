@@ -24,8 +24,8 @@ public class ControllerButtons : MonoBehaviour {
     #region Methods
 
     /// <summary>
-    /// Rebuilds every entry's buttons from the lookup table, replacing any set in the inspector;
-    /// the table is keyed by each joystick map's GUID string.
+    /// Rebuilds every joystick entry's buttons from the lookup table, replacing any set in the
+    /// inspector; the table is keyed by each joystick map's GUID string.
     /// </summary>
     void Awake() {
         Instance = this;
@@ -35,6 +35,8 @@ public class ControllerButtons : MonoBehaviour {
         lookupTable = FileIOUtil.ReadJsonFromFile(Application.streamingAssetsPath + "/ControllerLookupTable.json");
 
         for (int i = 0; i < Instance.controllers.Length; i++) {
+            if (Instance.controllers[i].joystick == null)
+                continue;  // Skip over keyboard, it has no joystick map to look up
 
             // The element id is the index, so ids 0 to TotalCount-1 get entries.
             int buttonCount = lookupTable[Instance.controllers[i].joystick.Guid.ToString()]["buttonInfo"]["TotalCount"].AsInt;
@@ -101,10 +103,14 @@ public class ControllerButtons : MonoBehaviour {
 
     public static Sprite GetSpriteWithName(System.Guid joystickGuid, string key) {
         Sprite sprite = null;
+        if(Instance == null) {
+            return null;
+        }
+
         // The loop doesn't stop on a match, so the last matching entry decides; null when none
-        // matches.
+        // matches. Keyboard entries have no joystick and are skipped.
         for (int i = 0; i < Instance.controllers.Length; i++) {
-            if (Instance.controllers[i].joystick.Guid == joystickGuid) {
+            if (Instance.controllers[i].joystick != null && Instance.controllers[i].joystick.Guid == joystickGuid) {
                 sprite = Resources.Load<Sprite>("Images/UI/" + (string)Instance.lookupTable[Instance.controllers[i].joystick.Guid.ToString()]["imgFolderLoc"] + key);
             }
         }

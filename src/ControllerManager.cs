@@ -17,7 +17,11 @@ public class ControllerManager : MonoBehaviour
         player1 = ReInput.players.GetPlayer(0);
         player2 = ReInput.players.GetPlayer(1);
 
-        // The handlers are static, so they keep firing after this object is destroyed.
+        // The handlers are static, so they keep firing after this object is destroyed. Each is
+        // removed before it is added, so a scene load or ReInit never subscribes it twice.
+        ReInput.ControllerConnectedEvent -= OnControllerConnected;
+        ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
+        ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
         ReInput.ControllerConnectedEvent += OnControllerConnected;
         ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
         ReInput.ControllerPreDisconnectEvent += OnControllerPreDisconnect;
@@ -55,14 +59,16 @@ public class ControllerManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds the handlers again without removing them first, so each call adds another subscription
-    /// for each event.
+    /// Removes and adds the handlers again, so each event keeps one subscription.
     /// </summary>
     public static void ReInit()
     {
         player1 = ReInput.players.GetPlayer(0);
         player2 = ReInput.players.GetPlayer(1);
 
+        ReInput.ControllerConnectedEvent -= OnControllerConnected;
+        ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
+        ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
         ReInput.ControllerConnectedEvent += OnControllerConnected;
         ReInput.ControllerDisconnectedEvent += OnControllerDisconnected;
         ReInput.ControllerPreDisconnectEvent += OnControllerPreDisconnect;

@@ -89,6 +89,9 @@ namespace FinalSpike.Tests
             int mark = run.Output.Length;
             run.Tap(0, "UISubmit");
             Assert.Contains("[sound] Jump", run.Since(mark));
+            mark = run.Output.Length;
+            AudioManager.instance.FXVolumeTest();
+            Assert.Equal("[sound] Select", run.Since(mark).Trim());
             Down(run, 1);
             run.Tap(0, "UISubmit");
             Assert.Equal(-11f, Read(run, "Preferences.json")["MusicVolume"].AsFloat);
@@ -140,6 +143,7 @@ namespace FinalSpike.Tests
             string screen = run.Show();
             Assert.Contains("image SubmitPrompt/Button_UISubmit: A", screen);
             Assert.Contains("image CancelPrompt/Button_UICancel: B", screen);
+            Assert.Equal("A", ControllerButtons.GetSpriteWithName(Project.PadGuid, "A").name);
             run.Do("disconnect 0");
             Assert.Contains("A controller is being disconnected! Name = Pad 0", run.Output);
             Assert.Contains("A controller was disconnected! Name = Pad 0", run.Output);

@@ -27,6 +27,9 @@ namespace FinalSpike.Tests
             Assert.Equal(1f, prefs["MusicVolume"].AsFloat);
             Assert.True(Project.Mixer.GetFloat("SFXVolume", out float sfx) && sfx == 1f);
             Assert.Contains("[music] Playing TitleTheme", run.Output);
+            AudioManager.PlayMusic(false, false, 0f);
+            AudioManager.FadeMusicOut(0.5f);
+            AudioManager.StopMusic();
             Assert.Contains("[sound] TitleSlam", run.Output);
             Assert.Equal(Vector3.one, TitleScreenManager.Instance.titleImage.transform.localScale);
         }

@@ -19,12 +19,16 @@ namespace FinalSpike.Host.Scenes
 
         public static void ControllerButtons(Transform canvas)
         {
+            // A keyboard entry, with no joystick map, comes first; the glyph lookups skip it.
             Type entryType = typeof(ControllerButtons).GetNestedType("ControllerEntry", System.Reflection.BindingFlags.NonPublic);
+            object keyboard = Activator.CreateInstance(entryType, true);
+            Host.Build.Set(keyboard, "name", "Keyboard");
             object entry = Activator.CreateInstance(entryType, true);
             Host.Build.Set(entry, "name", "Pad");
             Host.Build.Set(entry, "joystick", new Rewired.Data.Mapping.HardwareJoystickMap { Guid = Project.PadGuid });
-            Array entries = Array.CreateInstance(entryType, 1);
-            entries.SetValue(entry, 0);
+            Array entries = Array.CreateInstance(entryType, 2);
+            entries.SetValue(keyboard, 0);
+            entries.SetValue(entry, 1);
             ControllerButtons buttons = canvas.gameObject.AddComponent<ControllerButtons>();
             Host.Build.Set(buttons, "controllers", entries);
         }

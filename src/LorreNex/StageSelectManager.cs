@@ -38,6 +38,10 @@ namespace LorreNex
 
             private GameObject rightArrow;
 
+            private Vector3 leftArrowStartPos;
+
+            private Vector3 rightArrowStartPos;
+
             public JSONNode StageListJSONNode => stageListJSONNode;
             public int CurrentStageIndex => currentStageIndex;
             public bool IsSwitchingStageImage => isSwitchingStageImage;
@@ -76,6 +80,10 @@ namespace LorreNex
                 leftArrow = GameObject.Find("LeftArrow");
 
                 rightArrow = GameObject.Find("RightArrow");
+
+                leftArrowStartPos = leftArrow.transform.position;
+
+                rightArrowStartPos = rightArrow.transform.position;
                 
             }
 
@@ -109,9 +117,14 @@ namespace LorreNex
 
                 GetComponentInChildren<BannerScript>().StartBanner();
                 
-                // Each arrow bobs 20 units outward and back forever.
+                // Each arrow bobs 20 units outward and back forever, from its start position; the
+                // bob left from an earlier visit is stopped first.
+                rightArrow.transform.DOKill();
+                rightArrow.transform.position = rightArrowStartPos;
                 rightArrow.transform.DOMove(rightArrow.transform.position + Vector3.right * 20f, 1f).SetLoops(-1, LoopType.Yoyo);
                 
+                leftArrow.transform.DOKill();
+                leftArrow.transform.position = leftArrowStartPos;
                 leftArrow.transform.DOMove(leftArrow.transform.position + Vector3.left * 20f, 1f).SetLoops(-1, LoopType.Yoyo);
             }
 

@@ -37,7 +37,7 @@ namespace LorreNex.FinalSpike {
         public static void ResetCredits() {
             // Killing without completing skips OnComplete, so a reset never switches menus.
             DOTween.Kill(Instance.transform);
-             Instance.transform.localPosition = Vector3.zero;
+             Instance.transform.localPosition = creditsStartPos;
         }
         #endregion Methods
 

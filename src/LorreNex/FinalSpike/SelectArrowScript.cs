@@ -217,7 +217,8 @@ namespace LorreNex.FinalSpike
                         }
                         
                         //  If we're not already hovering, and the direction was pressed
-                        if (rawXAxis != 0 || rawYAxis != 0)
+                        //  A pick locked this frame keeps the cursor on its box
+                        if (!selectLocked && (rawXAxis != 0 || rawYAxis != 0))
                         {
                             // Only one move at a time. Holding a direction starts the next step
                             // only once the current tween finishes, so the cursor steps one box

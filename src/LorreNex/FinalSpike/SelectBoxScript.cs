@@ -95,6 +95,10 @@ namespace LorreNex.FinalSpike
         //  Triggered by CrossButton press on controller || Left Mouse click
         public void Select(int id)
         {
+            // A player who already holds a pick changes nothing here.
+            if (SelectScreenManager.instance.currentSelectedCharacters[id] != null)
+                return;
+
             GetComponent<SpriteRenderer>().color = currentSelectionColor;
             transform.Find("BoxMid").GetComponent<SpriteRenderer>().DOFade(1, .1f)
                                                .SetLoops(2, LoopType.Yoyo);
@@ -121,8 +125,8 @@ namespace LorreNex.FinalSpike
         {
             numSelectedPlayers--;
 
-            // The tint is cleared only when no picker remains. Returning to Color1 below happens
-            // either way.
+            // The tint is cleared only when no picker remains. The next picker gets the colour this
+            // player leaves, or Color1 once the box is free.
             if (numSelectedPlayers == 0)
             {
                 GetComponent<SpriteRenderer>().color = Color.white;
@@ -132,7 +136,7 @@ namespace LorreNex.FinalSpike
 
             SelectScreenManager.instance.currentSelectedCharacters[id] = null;
 
-            ChangeSelectionColor("Color1");
+            ChangeSelectionColor(numSelectedPlayers == 0 ? "Color1" : SelectScreenManager.CharaColors[id]);
         }
 
 

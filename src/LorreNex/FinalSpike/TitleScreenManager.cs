@@ -408,7 +408,7 @@ namespace LorreNex.FinalSpike
                     if (previousMenu != controlsMenu && currentMenu != controlsMenu)
                     {
                         menuSequence
-                            .Append(previousMenu.transform.DOLocalMoveX(previousMenu.transform.position.x - 2500, 0.25f))
+                            .Append(previousMenu.transform.DOLocalMoveX(previousMenu.transform.localPosition.x - 2500, 0.25f))
                             .Append(currentMenu.transform.DOLocalMoveX(menuHomePos.x - 2500, 0))
                             .AppendInterval(0.25f)
                             .AppendCallback(() => previousMenu.SetActive(false))
