@@ -95,7 +95,7 @@ namespace LorreNex.FinalSpike
         //  Triggered by CrossButton press on controller || Left Mouse click
         public void Select(int id)
         {
-            // A player who already holds a pick changes nothing here.
+            //  A player holds one pick at a time; one who already holds a pick changes nothing here
             if (SelectScreenManager.instance.currentSelectedCharacters[id] != null)
                 return;
 
@@ -107,13 +107,9 @@ namespace LorreNex.FinalSpike
             GetComponentInChildren<cakeslice.Outline>().enabled = false;
 
             //  Add to the arrays that hold who selected what
-            //  Ensures that only one player can select this character at a time
-            if (SelectScreenManager.instance.currentSelectedCharacters[id] == null)
-            {
-                SelectScreenManager.instance.AddPlayerToSelected(thisBoxCharaName, id);
-                SelectScreenManager.CharaColors[id] = currentColorName;
-                numSelectedPlayers++;
-            }
+            SelectScreenManager.instance.AddPlayerToSelected(thisBoxCharaName, id);
+            SelectScreenManager.CharaColors[id] = currentColorName;
+            numSelectedPlayers++;
 
             // A second player picking the same box then sees and takes Color2.
             ChangeSelectionColor("Color2");
