@@ -20,7 +20,14 @@ namespace FinalSpike.Tests
         // From the confirmation: the serve hangs over P1's spawn; P1 jumps and spikes it over the net.
         static void Spike(GameRun run)
         {
-            run.Do("wait 5.3", "press 0 Jump", "wait 0.06", "press 0 Spike", "wait 0.1", "release 0 Spike", "release 0 Jump");
+            run.Do("wait 5.3");
+            SpikeTheHangingServe(run);
+        }
+
+        // P1, at its spawn under a serve that hangs there, jumps and spikes it over the net.
+        static void SpikeTheHangingServe(GameRun run)
+        {
+            run.Do("press 0 Jump", "wait 0.06", "press 0 Spike", "wait 0.1", "release 0 Spike", "release 0 Jump");
         }
 
         // From the confirmation: P1 jumps into the hanging serve and bumps it up.
@@ -201,7 +208,8 @@ namespace FinalSpike.Tests
             Spike(twoUp);
             twoUp.Do("wait 5");
             Assert.Equal("0", Text("Timer"));
-            twoUp.Do("press 0 Jump", "wait 0.06", "press 0 Spike", "wait 0.1", "release 0 Spike", "release 0 Jump", "wait 1.5");
+            SpikeTheHangingServe(twoUp);
+            twoUp.Do("wait 1.5");
             Assert.Equal(2, GameManager.P1TeamScore);
             Assert.Equal(GameStates.GAMEEND, GameManager.Instance.CurrentGameState);
         }
