@@ -27,7 +27,7 @@ public class AfterimageScript : MonoBehaviour
         GameObject trailPart = new GameObject();
         trailPart.name = name + "'s Afterimage";
 
-        SpriteRenderer trailPartRenderer = trailPart.AddComponent<SpriteRenderer>() as SpriteRenderer;
+        SpriteRenderer trailPartRenderer = trailPart.AddComponent<SpriteRenderer>();
         trailPartRenderer.sprite = GetComponent<SpriteRenderer>().sprite;
         trailPartRenderer.flipX = GetComponent<SpriteRenderer>().flipX;
 

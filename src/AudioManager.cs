@@ -192,7 +192,7 @@ public class AudioManager : MonoBehaviour
 
 	public void PlayMusicOneShot(string key) {
 
-		GameObject newAudio = Instantiate(oneShotAudio, this.transform.position, this.transform.rotation) as GameObject;
+		GameObject newAudio = Instantiate(oneShotAudio, this.transform.position, this.transform.rotation);
 		// Parented under a child named "Music"; without one the object stays at the scene root.
 		newAudio.transform.parent = transform.Find("Music");
 		newAudio.GetComponent<AudioSource>().clip = music[key];
@@ -237,7 +237,7 @@ public class AudioManager : MonoBehaviour
 	#region Sound
 	public void PlaySFX(string key, float volume)
 	{
-		GameObject newAudio = Instantiate(oneShotAudio, this.transform.position, this.transform.rotation) as GameObject;
+		GameObject newAudio = Instantiate(oneShotAudio, this.transform.position, this.transform.rotation);
 		newAudio.transform.parent = transform.Find("SFX");
 		// AudioSource volume is 0 to 1 and applies before the mixer's SFX level.
 		newAudio.GetComponent<AudioSource>().volume = volume; 
@@ -253,7 +253,7 @@ public class AudioManager : MonoBehaviour
 
 	public void PlaySFX(string key) {
 
-		GameObject newAudio = Instantiate(oneShotAudio, this.transform.position, this.transform.rotation) as GameObject;
+		GameObject newAudio = Instantiate(oneShotAudio, this.transform.position, this.transform.rotation);
 		newAudio.transform.parent = transform.Find("SFX");
 		newAudio.GetComponent<AudioSource>().outputAudioMixerGroup = mixer.FindMatchingGroups("SFX")[0];
 		newAudio.GetComponent<AudioSource>().clip = sounds[key];

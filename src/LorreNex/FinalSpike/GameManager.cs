@@ -1020,13 +1020,13 @@ namespace LorreNex.FinalSpike
 			{
 				CurrentTeamToScoreFor = 0;
 				contactMarker.GetComponent<Image>().color = P1.GetComponentInChildren<SpriteRenderer>().color;
-				contactMarker.transform.Find("ScoringCharacter").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Main Game/" + P1.GetComponent<PlayerInput_State>().PlayerName + "Head") as Sprite;
+				contactMarker.transform.Find("ScoringCharacter").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Main Game/" + P1.GetComponent<PlayerInput_State>().PlayerName + "Head");
 			}
 			else if(Camera.main.WorldToViewportPoint(Instance.ball.transform.position).x < 0.5f)
 			{
 				CurrentTeamToScoreFor = 1;
 				contactMarker.GetComponent<Image>().color = P2.GetComponentInChildren<SpriteRenderer>().color;
-				contactMarker.transform.Find("ScoringCharacter").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Main Game/" + P2.GetComponent<PlayerInput_State>().PlayerName + "Head") as Sprite;
+				contactMarker.transform.Find("ScoringCharacter").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/Main Game/" + P2.GetComponent<PlayerInput_State>().PlayerName + "Head");
 			}
 			contactMarker.transform.Find("ScoringCharacter").GetComponent<Image>().color = contactMarker.GetComponent<Image>().color;
 
@@ -1147,7 +1147,7 @@ namespace LorreNex.FinalSpike
 		public static void MakeText(string textToMake, float textLifetime, Vector3 pos)
 		{
 			// This is static but needs Instance, so it only works after Awake has run.
-			GameObject temp = Instantiate(Instance.dynamicTextPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject temp = Instantiate(Instance.dynamicTextPrefab, Vector3.zero, Quaternion.identity);
 			// The text is parented without keeping world position, then placed at a world
 			// position. The default message point is (0, -10, 0).
 			temp.GetComponent<RectTransform>().SetParent(Instance.gameHud.GetComponentInParent<Canvas>().transform, false);

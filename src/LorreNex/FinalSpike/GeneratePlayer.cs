@@ -42,7 +42,7 @@ namespace LorreNex.FinalSpike
             Color32 c = new Color32((byte) saveData[nameRef][color]["Color_R"].AsFloat, 
                                     (byte) saveData[nameRef][color]["Color_G"].AsFloat, 
                                     (byte) saveData[nameRef][color]["Color_B"].AsFloat, 
-                                    (byte) 255);
+                                    255);
             player.transform.Find("Sprite").GetComponent<SpriteRenderer>().color = c;
             player.transform.Find("Spiker").GetComponent<SpriteRenderer>().color = c;
             // The same colour goes to PlayerInput_State, so anything it tints matches the sprite.

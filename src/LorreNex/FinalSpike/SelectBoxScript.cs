@@ -67,14 +67,14 @@ namespace LorreNex.FinalSpike
                 (byte)charaDataJSONNode[thisBoxCharaName]["Color1"]["Color_R"].AsFloat,
                 (byte)charaDataJSONNode[thisBoxCharaName]["Color1"]["Color_G"].AsFloat,
                 (byte)charaDataJSONNode[thisBoxCharaName]["Color1"]["Color_B"].AsFloat, 
-                (byte)255)
+                255)
             );
 
             selectionColors.Add("Color2" , new Color32(
                 (byte)charaDataJSONNode[thisBoxCharaName]["Color2"]["Color_R"].AsFloat,
                 (byte)charaDataJSONNode[thisBoxCharaName]["Color2"]["Color_G"].AsFloat,
                 (byte)charaDataJSONNode[thisBoxCharaName]["Color2"]["Color_B"].AsFloat,
-                (byte)255)
+                255)
             );
 
             //  Set which color cube to start with
