@@ -318,8 +318,8 @@ namespace LorreNex.FinalSpike
             }
 
             // Horizontal raycast collisions
-            float movementSpeed = (int)Mathf.Sign(base.GetComponent<BallPhysicsObject>().CurrentVelocity.x);
-            rayLength = Mathf.Abs(_deltaMov.x * movementSpeed) + raycastCont.SkinWidth * 2;
+            float dirX = Mathf.Sign(GetComponent<BallPhysicsObject>().CurrentVelocity.x);
+            rayLength = Mathf.Abs(_deltaMov.x * dirX) + raycastCont.SkinWidth * 2;
 
             // A tiny or zero horizontal step still probes one skin width ahead, so contacts that
             // are touching are still found.
@@ -329,10 +329,10 @@ namespace LorreNex.FinalSpike
             for (int i = 0; i < raycastCont.HRayCount; i++)
             {
                 // Any value other than -1 casts from the right edge.
-                Vector2 rayOrigin = movementSpeed == -1 ? raycastCont.raycastOrigins.bottomLeft : raycastCont.raycastOrigins.bottomRight;
+                Vector2 rayOrigin = dirX == -1 ? raycastCont.raycastOrigins.bottomLeft : raycastCont.raycastOrigins.bottomRight;
                 rayOrigin += Vector2.up * (raycastCont.HRaySpacing * i);
 
-                RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.right * movementSpeed, rayLength, raycastCont.collMask);
+                RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.right * dirX, rayLength, raycastCont.collMask);
                 Debug.DrawRay(rayOrigin, Vector2.right * rayLength, Color.yellow);
 
                 // If we had a hit
@@ -343,13 +343,13 @@ namespace LorreNex.FinalSpike
                     {
                         contactedTransforms.Add(hit.transform);
 
-                        _deltaMov.x = (hit.distance - raycastCont.SkinWidth) * movementSpeed;
+                        _deltaMov.x = (hit.distance - raycastCont.SkinWidth) * dirX;
                         // Update ray length since we concluded a collision
                         rayLength = hit.distance;
 
                         // Update collisionsInfo
-                        raycastCont.collisionsInfo.left = (movementSpeed == -1);
-                        raycastCont.collisionsInfo.right = (movementSpeed == 1);
+                        raycastCont.collisionsInfo.left = (dirX == -1);
+                        raycastCont.collisionsInfo.right = (dirX == 1);
 
                         ProcessCollisions(hit);
                     }
