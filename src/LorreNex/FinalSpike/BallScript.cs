@@ -630,16 +630,16 @@ namespace LorreNex.FinalSpike
                                 if(ballAura != null)
                                     Destroy(ballAura);
 
-                                // The layer the ball takes depends on the spiker's layer (13 maps
-                                // to 16, 14 maps to 15). The collision mask must be refreshed
+                                // The layer the ball takes depends on the spiker's layer (P1's
+                                // maps to 16, P2's to 15). The collision mask must be refreshed
                                 // afterwards, or the raycasts keep using the old layer's mask.
                                 switch(currentHit.transform.gameObject.layer)
                                 {
                                     // Sets them at a conflicting layer :3
-                                    case 13:
+                                    case (int)PlayerInput_State.PlayerLayers.P1Layer:
                                         gameObject.layer = 16;
                                         break;
-                                    case 14:
+                                    case (int)PlayerInput_State.PlayerLayers.P2Layer:
                                         gameObject.layer = 15;
                                         break;
                                 }
@@ -673,10 +673,10 @@ namespace LorreNex.FinalSpike
 
                             switch(currentHit.transform.gameObject.layer)
                             {
-                                case 13:
+                                case (int)PlayerInput_State.PlayerLayers.P1Layer:
                                     gameObject.layer = 16;
                                     break;
-                                case 14:
+                                case (int)PlayerInput_State.PlayerLayers.P2Layer:
                                     gameObject.layer = 15;
                                     break;
                             }
@@ -729,10 +729,10 @@ namespace LorreNex.FinalSpike
                     switch(currentHit.transform.gameObject.layer)
                     {
                         // Sets them at a conflicting layer :3
-                        case 13:
+                        case (int)PlayerInput_State.PlayerLayers.P1Layer:
                             gameObject.layer = 16;
                             break;
-                        case 14:
+                        case (int)PlayerInput_State.PlayerLayers.P2Layer:
                             gameObject.layer = 15;
                             break;
                     }
